@@ -9,10 +9,7 @@ using Microsoft.Office.Interop.Word;
 using DorvaTra.Data;
 using DorvaTra.UI.Views;
 using Document = Microsoft.Office.Interop.Word.Document;
-using Settings = DorvaTra.Preferences.Settings;
-using View = DorvaTra.UI.ViewModels.View;
 using DorvaTra.AppLog;
-using DorvaTra.Preferences;
 using System.Runtime.InteropServices.ComTypes;
 using DorvaTra.Common;
 using DorvaTra.UI.ViewModels;
@@ -157,8 +154,7 @@ namespace DorvaTra
                         {
                             if (!Core.Setting.DoNotShowOutOfDateMessageBox)
                             {
-                                LicenseExpiredMessagebox licenseExpiredMessagebox = new LicenseExpiredMessagebox();
-                                licenseExpiredMessagebox.ShowDialog();
+                                ShowLicenseExpiredMessagebox();
                             }
 
                             Features = Features.None;
@@ -199,6 +195,13 @@ namespace DorvaTra
                     Utility.TorrivioUtility.ShowMessage(ex.Message, MessageBoxIcon.Warning);
                 }
             }
+        }
+
+        // A method of its own, so that the constructor loads the WPF window only when it is shown.
+        void ShowLicenseExpiredMessagebox()
+        {
+            LicenseExpiredMessagebox licenseExpiredMessagebox = new LicenseExpiredMessagebox();
+            licenseExpiredMessagebox.ShowDialog();
         }
 
         public string GetCustomUI(string ribbonID)
@@ -332,6 +335,26 @@ namespace DorvaTra
         public bool ButtDyslexicAC_GetPressed(Microsoft.Office.Core.IRibbonControl control)
         {
             return Core.Setting.ACEnabled;
+        }
+        public void ButtDyslexicAC_Click(Microsoft.Office.Core.IRibbonControl control, bool pressed)
+        {
+            Logger.Info("Click on MedXpand.");
+            Core.Setting.ACEnabled = pressed;
+        }
+        public void ButtDyslexicFont_Click(Microsoft.Office.Core.IRibbonControl control)
+        {
+            Logger.Info("Click on Dyslexic font.");
+            Document document = App.ActiveDocument;
+            if (_curFonts.TryGetValue(document, out string font))
+            {
+                document.Content.Font.Name = font;
+                _curFonts.Remove(document);
+            }
+            else
+            {
+                _curFonts[document] = document.Content.Font.Name;
+                document.Content.Font.Name = Core.Setting.TorrivioFontName;
+            }
         }
         public System.Drawing.Image ButtDyslexicAC_GetImage(Microsoft.Office.Core.IRibbonControl control)
         {
@@ -617,5 +640,56 @@ namespace DorvaTra
             }
             return null;
         }
+    }
+
+    public partial class ThisAddIn : Microsoft.Office.Tools.AddInBase
+    {
+        internal Word.Application Application;
+        internal CustomRibbon ribbon;
+        private Microsoft.Office.Tools.CustomTaskPane dictionaryPane;
+
+        public ThisAddIn(ApplicationFactory factory)
+        {
+            Application = factory.Application;
+            Globals.ThisAddIn = this;
+            Startup += ThisAddIn_Startup;
+            Shutdown += ThisAddIn_Shutdown;
+        }
+
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            Logger.Info("Add-in started.");
+        }
+
+        private void ThisAddIn_Shutdown(object sender, EventArgs e)
+        {
+            Core.Shutdown();
+        }
+
+        protected override Microsoft.Office.Core.IRibbonExtensibility CreateRibbonExtensibilityObject()
+        {
+            return ribbon = new CustomRibbon();
+        }
+
+        /// <summary>
+        /// Shows the definition side panel (made once) and looks the word up.
+        /// </summary>
+        internal void ProcessSideBarPanel(string selectedText)
+        {
+            if (dictionaryPane == null)
+            {
+                var paneControl = new UserControl();
+                paneControl.Controls.Add(new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Fill, Child = new DictView { DataContext = new DictViewModel() } });
+                dictionaryPane = CustomTaskPanes.Add(paneControl, "Definition");
+            }
+            dictionaryPane.Visible = true;
+            var elementHost = (System.Windows.Forms.Integration.ElementHost)dictionaryPane.Control.Controls[0];
+            ((DictView)elementHost.Child).LoadData(selectedText);
+        }
+    }
+
+    internal static partial class Globals
+    {
+        internal static ThisAddIn ThisAddIn { get; set; }
     }
 }

@@ -12,5 +12,21 @@ namespace DorvaTra.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.serials.example/wp-json/serial/validation?serial_number=")]
+        public string SerialValidationUrl {
+            get {
+                return ((string)(this["SerialValidationUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.dictionary.example/define?word=")]
+        public string DictionaryUrl {
+            get {
+                return ((string)(this["DictionaryUrl"]));
+            }
+        }
     }
 }

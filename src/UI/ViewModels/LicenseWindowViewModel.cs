@@ -82,7 +82,7 @@ namespace DorvaTra.UI.ViewModels
                             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                             // Escaping the serial stops spaces, & or = in it from breaking the
                             // query string.
-                            var response = await client.GetAsync("https://www.serials.example/wp-json/serial/validation?serial_number=" + Uri.EscapeDataString(SerialCode));
+                            var response = await client.GetAsync(Settings.Default.SerialValidationUrl + Uri.EscapeDataString(SerialCode));
                             // A non-success HTTP status throws here, before any licence state is
                             // changed.
                             var responseString = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();

@@ -1,0 +1,8 @@
+namespace DorvaTra.Licensing_system
+{
+    public enum TypeOfLicense
+    {
+        Trial,
+        Full
+    }
+}
