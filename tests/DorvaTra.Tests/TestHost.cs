@@ -51,6 +51,8 @@ namespace DorvaTra.Tests
             return folder;
         }
 
+        public static string Log() => File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "Torrivio Spelling Suite", "AppLog.log"));
+
         public static CustomRibbon Load(string text, bool freshSettings = true)
         {
             if (freshSettings)
@@ -66,8 +68,8 @@ namespace DorvaTra.Tests
         }
 
         /// <summary>
-        /// Types as Word would: key down, the character at the selection, key up; then waits for
-        /// the typing monitor's queue to reach the end.
+        /// Types as Word would: key down, the character at the selection, key up; each time waits
+        /// for the typing monitor's queue to reach the end.
         /// </summary>
         public static void Type(string text)
         {
@@ -78,10 +80,10 @@ namespace DorvaTra.Tests
                 App.Selection.Text = c.ToString();
                 App.Selection.Start = App.Selection.End;
                 DeliverKey(key, 1);
+                var done = new ManualResetEvent(false);
+                Wd.Queue.Add(new EventData(new Action<int, EventArgs>((n, e) => done.Set()), EventArgs.Empty));
+                Assert.True(done.WaitOne(10000));
             }
-            var done = new ManualResetEvent(false);
-            Wd.Queue.Add(new EventData(new Action<int, EventArgs>((n, e) => done.Set()), EventArgs.Empty));
-            Assert.True(done.WaitOne(10000));
         }
 
         /// <summary>
