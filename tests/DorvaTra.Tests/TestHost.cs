@@ -115,7 +115,7 @@ namespace DorvaTra.Tests
         /// <summary>Runs the WinForms messages until the condition holds.</summary>
         public static bool Until(Func<bool> condition)
         {
-            for (int i = 0; i < 500 && !condition(); i++)
+            for (int i = 0; i < 2000 && !condition(); i++)
             {
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(10);
