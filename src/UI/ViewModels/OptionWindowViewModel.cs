@@ -64,6 +64,10 @@ namespace DorvaTra.UI.ViewModels
                 return okCommand ?? (okCommand = new RelayCommand(x =>
                     {
                         options.SelectedSound = SelectedSound;
+                        options.CheckedEnableAlertCheckBox = EnableAudioAlert;
+                        options.EnableAlert = EnableAudioAlert;
+                        Alert.EnableAlert = EnableAudioAlert;
+                        Alert.SelectedSound = SelectedSound;
                         Core.Setting.ZoomRulerFactor = Zoom;
                         Core.Setting.DefBackColor = BackgroundColor;
                         Core.Setting.DefForeColor = ForGroundColor;
@@ -88,7 +92,7 @@ namespace DorvaTra.UI.ViewModels
         {
             Zoom = Core.Setting.ZoomRulerFactor;
             // The slider works in percent; a factor of 2 gives 200.
-            SliderValue = (int)Core.Setting.ZoomRulerFactor * 100;
+            SliderValue = (int)Math.Round(Core.Setting.ZoomRulerFactor * 100);
             BackgroundColor = Core.Setting.DefBackColor;
             ForGroundColor = Core.Setting.DefForeColor;
             Sounds = Alert.SoundsList.ToList();
