@@ -21,11 +21,9 @@ namespace DorvaTra.Tests
     /// </summary>
     static class TestHost
     {
-        public const int ServicePort = 8766;
         public static readonly List<string> Invalidated = new List<string>();
         public static Word.Application App;
         public static ThisAddIn AddIn;
-        static Process services;
 
         [DllImport("user32.dll")]
         static extern int DeliverKey(int virtualKey, int up);
@@ -86,32 +84,6 @@ namespace DorvaTra.Tests
             }
         }
 
-        /// <summary>
-        /// Starts stubs/services.py once and points the add-in's service addresses at it.
-        /// </summary>
-        public static void UseServices()
-        {
-            Properties.Settings.Default["SerialValidationUrl"] = $"http://127.0.0.1:{ServicePort}/wp-json/serial/validation?serial_number=";
-            Properties.Settings.Default["DictionaryUrl"] = $"http://127.0.0.1:{ServicePort}/define?word=";
-            if (services != null)
-                return;
-            string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/services.py"));
-            services = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" {ServicePort}") { UseShellExecute = false });
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => services.Kill();
-            for (int i = 0; i < 100; i++)
-            {
-                try
-                {
-                    using (new TcpClient("127.0.0.1", ServicePort))
-                        return;
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-        }
-
         /// <summary>Runs the WinForms messages until the condition holds.</summary>
         public static bool Until(Func<bool> condition)
         {
@@ -122,5 +94,42 @@ namespace DorvaTra.Tests
             }
             return condition();
         }
+    }
+
+    /// <summary>
+    /// Runs stubs/services.py for the tests of one collection and points the add-in's service
+    /// addresses at it.
+    /// </summary>
+    public sealed class ServicesFixture : IDisposable
+    {
+        const int Port = 8766;
+        readonly Process services;
+
+        public ServicesFixture()
+        {
+            Properties.Settings.Default["SerialValidationUrl"] = $"http://127.0.0.1:{Port}/wp-json/serial/validation?serial_number=";
+            Properties.Settings.Default["DictionaryUrl"] = $"http://127.0.0.1:{Port}/define?word=";
+            string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/services.py"));
+            services = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" {Port}") { UseShellExecute = false });
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", Port))
+                        return;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        public void Dispose() => services.Kill();
+    }
+
+    [CollectionDefinition("services")]
+    public class ServicesCollection : ICollectionFixture<ServicesFixture>
+    {
     }
 }
