@@ -92,7 +92,7 @@ namespace Microsoft.Office.Interop.Word
     public class Range
     {
         static readonly Regex wordPattern = new Regex(@"[A-Za-z0-9']+ *|\r|[^A-Za-z0-9'\r] *");
-        static readonly Regex sentencePattern = new Regex(@"[^.!?\r]*(?:[.!?]+ *|\r|$)");
+        static readonly Regex sentencePattern = new Regex(@"[^.!?\r]*(?:[.!?]+ *\r?|\r|$)");
         static readonly Regex spellingPattern = new Regex(@"[A-Za-z0-9']+");
         protected readonly Document document;
 
