@@ -72,7 +72,7 @@ namespace WordHost
                 loop.Invoke(new Action(() =>
                 {
                     addIn.RaiseShutdown();
-                    Console.WriteLine("shut down");
+                    Console.WriteLine("shut down; the keyboard hook is " + (DeliverKey((int)VKeys.SPACE, 1) == 0 ? "removed" : "still there"));
                     Application.ExitThread();
                 }));
             }) { IsBackground = true }.Start();
@@ -190,6 +190,7 @@ namespace WordHost
                 }
                 Console.WriteLine("  " + state);
             }
+            Console.WriteLine($"  speech {Reader.Speech.State} {Reader.Speech.OutputFile}");
             foreach (Word.Document document in app.Documents)
                 Console.WriteLine($"  document {document.Name} font={document.Content.Font.Name}: {Show(document.Content.Text)}");
         }

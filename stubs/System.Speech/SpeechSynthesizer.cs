@@ -1,7 +1,8 @@
 // Stand-in for System.Speech.Synthesis, whose Windows speech engine cannot be had here.
 // The voices are espeak-ng's; speaking runs espeak-ng, which writes the speech into a wav file
-// in the temp folder. Pause and Resume stop and continue that process; SpeakCompleted is raised
-// when it ends or is cancelled.
+// in the temp folder, and lasts as long as that speech would play. Pause and Resume stop and
+// continue that process and the playing time; SpeakCompleted is raised when the speech ends or
+// is cancelled.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -9,6 +10,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 
 namespace System.Speech.Synthesis
 {
@@ -47,7 +49,8 @@ namespace System.Speech.Synthesis
     {
         string voice;
         Process process;
-        bool cancelled;
+        volatile bool cancelled;
+        readonly Stopwatch played = new Stopwatch();
 
         public event EventHandler<SpeakCompletedEventArgs> SpeakCompleted;
 
@@ -82,12 +85,32 @@ namespace System.Speech.Synthesis
                 RedirectStandardInput = true
             };
             cancelled = false;
-            process = new Process { StartInfo = info, EnableRaisingEvents = true };
-            process.Exited += (s, e) => Complete();
+            process = Process.Start(info);
             State = SynthesizerState.Speaking;
-            process.Start();
+            played.Restart();
             process.StandardInput.Write(textToSpeak);
             process.StandardInput.Close();
+            new Thread(Play) { IsBackground = true }.Start(process);
+        }
+
+        /// <summary>Waits for espeak-ng, then for the speech's playing time, less the pauses.</summary>
+        void Play(object speaking)
+        {
+            ((Process)speaking).WaitForExit();
+            if (!cancelled)
+            {
+                using (var reader = new BinaryReader(File.OpenRead(OutputFile)))
+                {
+                    reader.BaseStream.Position = 28;
+                    double seconds = (reader.BaseStream.Length - 44) / (double)reader.ReadInt32();
+                    while (!cancelled && played.Elapsed.TotalSeconds < seconds)
+                        Thread.Sleep(20);
+                }
+            }
+            if (State == SynthesizerState.Ready)
+                return;
+            State = SynthesizerState.Ready;
+            SpeakCompleted?.Invoke(this, new SpeakCompletedEventArgs(cancelled));
         }
 
         public void Pause()
@@ -95,6 +118,7 @@ namespace System.Speech.Synthesis
             if (State != SynthesizerState.Speaking)
                 return;
             Run("kill", "-STOP " + process.Id);
+            played.Stop();
             State = SynthesizerState.Paused;
         }
 
@@ -103,6 +127,7 @@ namespace System.Speech.Synthesis
             if (State != SynthesizerState.Paused)
                 return;
             Run("kill", "-CONT " + process.Id);
+            played.Start();
             State = SynthesizerState.Speaking;
         }
 
@@ -113,20 +138,11 @@ namespace System.Speech.Synthesis
                 return;
             cancelled = true;
             Run("kill", "-KILL " + process.Id);
-            process.WaitForExit();
-        }
-
-        void Complete()
-        {
-            if (State == SynthesizerState.Ready)
-                return;
-            State = SynthesizerState.Ready;
-            SpeakCompleted?.Invoke(this, new SpeakCompletedEventArgs(cancelled));
         }
 
         static string Run(string program, string arguments)
         {
-            using (var p = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (var p = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
             {
                 string output = p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
