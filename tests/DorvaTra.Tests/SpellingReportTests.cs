@@ -1,3 +1,4 @@
+using System.Linq;
 using DorvaTra.Common;
 using Xunit;
 
@@ -14,7 +15,7 @@ namespace DorvaTra.Tests
             Assert.False(ribbon.ButtDisplayReport_GetEnabled(display));
 
             ribbon.ButtCheckReport_Click(check, true);
-            Assert.True(TestHost.Until(() => TestHost.Invalidated.Contains("all")));
+            Assert.True(TestHost.Until(() => TestHost.Invalidated().Contains("all")));
             Assert.True(ribbon.ButtCheckReport_GetPressed(check));
             Assert.True(ribbon.ButtDisplayReport_GetEnabled(display));
             ribbon.ButtDisplayReport_Click(display);

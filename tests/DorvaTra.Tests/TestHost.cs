@@ -21,7 +21,7 @@ namespace DorvaTra.Tests
     /// </summary>
     static class TestHost
     {
-        public static readonly List<string> Invalidated = new List<string>();
+        static readonly List<string> invalidated = new List<string>();
         public static Word.Application App;
         public static ThisAddIn AddIn;
 
@@ -30,14 +30,26 @@ namespace DorvaTra.Tests
 
         class RibbonUI : IRibbonUI
         {
-            public void Invalidate() => Invalidated.Add("all");
-            public void InvalidateControl(string ControlID) => Invalidated.Add(ControlID);
+            public void Invalidate() => InvalidateControl("all");
+
+            // The speech's end invalidates from another thread.
+            public void InvalidateControl(string ControlID)
+            {
+                lock (invalidated)
+                    invalidated.Add(ControlID);
+            }
         }
 
         class RibbonControl : IRibbonControl
         {
             public string Id { get; set; }
             public string Tag { get; set; }
+        }
+
+        public static string[] Invalidated()
+        {
+            lock (invalidated)
+                return invalidated.ToArray();
         }
 
         public static IRibbonControl Control(string id, string tag = null) => new RibbonControl { Id = id, Tag = tag };
@@ -61,7 +73,8 @@ namespace DorvaTra.Tests
             var ribbon = (CustomRibbon)AddIn.RequestRibbon();
             AddIn.RaiseStartup();
             ribbon.Ribbon_Load(new RibbonUI());
-            Invalidated.Clear();
+            lock (invalidated)
+                invalidated.Clear();
             return ribbon;
         }
 

@@ -53,7 +53,7 @@ namespace DorvaTra.Tests
             Assert.Equal("en-us", ribbon.DmSelectVoice_GetLabel(menu));
             TestHost.App.Selection.End = 12;
             ribbon.BtStartReading_Clic(TestHost.Control("BtStartReading"));
-            Assert.True(TestHost.Until(() => !Reader.CanBeStopped && TestHost.Invalidated.Count(c => c == "BtStopReading") >= 2));
+            Assert.True(TestHost.Until(() => !Reader.CanBeStopped && TestHost.Invalidated().Count(c => c == "BtStopReading") >= 2));
             Assert.True(new FileInfo(Reader.Speech.OutputFile).Length > 1000);
 
             int count = Reader.Voices.Count;
