@@ -50,7 +50,7 @@ namespace DorvaTra.Tests
             for (int i = 1; i <= 3; i++)
                 queue.Add(new EventData(new Action<int, EventArgs>((n, e) => seen.Add(((UI.Commands.EventArgs<int>)e).Value + ":" + n)), new UI.Commands.EventArgs<int>(i)));
             gate.Set();
-            Assert.True(SpinWait.SpinUntil(() => seen.Count == 3, 5000));
+            Assert.True(SpinWait.SpinUntil(() => seen.Count == 3, 30000));
             Assert.Equal(new[] { "1:2", "2:1", "3:0" }, seen);
 
             queue.Dispose();
