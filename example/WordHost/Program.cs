@@ -182,6 +182,8 @@ namespace WordHost
                     continue;
                 var ribbonControl = new RibbonControl(control);
                 string state = $"{control.Name.LocalName} {ribbonControl.Id}";
+                if (control.Attribute("label") != null)
+                    state += $" label={(string)control.Attribute("label")}";
                 foreach (string what in new[] { "Label", "Visible", "Enabled", "Pressed", "Image" })
                 {
                     string callback = (string)control.Attribute("get" + what);
