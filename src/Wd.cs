@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DorvaTra.AppLog;
 using DorvaTra.Audible;
@@ -16,9 +17,11 @@ namespace DorvaTra
     public static class Wd
     {
         internal static readonly EventsQueue Queue = new EventsQueue();
+        private static List<ACTerm> terms = new List<ACTerm>();
 
         public static void Start()
         {
+            terms = TorrivioUtility.GetACTerms();
             Alert.EnableAlert = Core.Setting.Options.EnableAlert;
             Alert.SelectedSound = Core.Setting.Options.SelectedSound ?? Alert.SelectedSound;
             KeyboardHook hook = KeyboardHook.GetInstance();
@@ -71,7 +74,7 @@ namespace DorvaTra
             if (typed == null)
                 return;
             string word = typed.RemoveSuperfluousSymbolsFromWord();
-            ACTerm term = TorrivioUtility.GetACTerms().FirstOrDefault(t => t.Name == word);
+            ACTerm term = terms.FirstOrDefault(t => t.Name == word);
             if (term == null)
                 return;
             int start = sentenceStart + before.LastIndexOf(typed, StringComparison.Ordinal);
