@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
+using DorvaTra.AppLog;
 
 namespace DorvaTra.Common
 {
@@ -62,9 +63,19 @@ namespace DorvaTra.Common
                         collection.TryDequeue(out var item);
                         IsRunning = true;
                         // Each handler must take two parameters, the remaining count and the event
-                        // args.
-                        item.Handler.DynamicInvoke(collection.Count, item.EventArgs);
-                        IsRunning = false;
+                        // args. A handler that throws is logged and the queue goes on.
+                        try
+                        {
+                            item.Handler.DynamicInvoke(collection.Count, item.EventArgs);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error("EventsQueue", ex);
+                        }
+                        finally
+                        {
+                            IsRunning = false;
+                        }
                     }
                 } while (collection.Count > 0);
             }

@@ -41,17 +41,18 @@ namespace DorvaTra.Tests
         }
 
         [Fact]
-        public void QueueRunsHandlersInOrderWithTheRemainingCountAndDropsItemsAfterDispose()
+        public void QueueRunsHandlersInOrderWithTheRemainingCountPastAThrowingOneAndDropsItemsAfterDispose()
         {
             var seen = new List<string>();
             var gate = new ManualResetEvent(false);
             var queue = new EventsQueue();
-            queue.Add(new EventData(new Action<int, EventArgs>((n, e) => gate.WaitOne()), EventArgs.Empty));
+            queue.Add(new EventData(new Action<int, EventArgs>((n, e) => { gate.WaitOne(); throw new InvalidOperationException(); }), EventArgs.Empty));
             for (int i = 1; i <= 3; i++)
                 queue.Add(new EventData(new Action<int, EventArgs>((n, e) => seen.Add(((UI.Commands.EventArgs<int>)e).Value + ":" + n)), new UI.Commands.EventArgs<int>(i)));
             gate.Set();
             Assert.True(SpinWait.SpinUntil(() => seen.Count == 3, 30000));
             Assert.Equal(new[] { "1:2", "2:1", "3:0" }, seen);
+            Assert.False(queue.IsRunning);
 
             queue.Dispose();
             queue.Add(new EventData(new Action<int, EventArgs>((n, e) => seen.Add("late")), EventArgs.Empty));
