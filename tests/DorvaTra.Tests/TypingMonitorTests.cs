@@ -52,7 +52,7 @@ namespace DorvaTra.Tests
             gate.Set();
             Assert.True(SpinWait.SpinUntil(() => seen.Count == 3, 30000));
             Assert.Equal(new[] { "1:2", "2:1", "3:0" }, seen);
-            Assert.False(queue.IsRunning);
+            Assert.True(SpinWait.SpinUntil(() => !queue.IsRunning, 30000));
 
             queue.Dispose();
             queue.Add(new EventData(new Action<int, EventArgs>((n, e) => seen.Add("late")), EventArgs.Empty));
