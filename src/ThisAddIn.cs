@@ -444,7 +444,7 @@ namespace DorvaTra
         public bool IscbDefinitionVisible(Microsoft.Office.Core.IRibbonControl control)
         {
 
-            return !string.IsNullOrWhiteSpace(App.Selection.Words[1].Text); ;
+            return !string.IsNullOrWhiteSpace(App.Selection.Words[1].Text);
 
         }
         public System.Drawing.Image cbDefinition_GetImage(Microsoft.Office.Core.IRibbonControl control)
@@ -497,7 +497,7 @@ namespace DorvaTra
             {
                 Reader.ActiveVoice = tag;
             }
-            Ribbon.InvalidateControl("DmSelectVoice"); ;
+            Ribbon.InvalidateControl("DmSelectVoice");
         }
 
         public System.Drawing.Image DmSelectVoice_GetImage(Microsoft.Office.Core.IRibbonControl control)
@@ -517,7 +517,7 @@ namespace DorvaTra
         public string DmSelectVoice_GetContent(Microsoft.Office.Core.IRibbonControl control)
         {
             string xmlMenu = "";
-            int i = 1; ;
+            int i = 1;
             for (int j = 0; j < Reader.Voices.Count; j++)
             {
                 string voice = Reader.Voices[j];
