@@ -541,7 +541,7 @@ namespace DorvaTra
             return Reader.Voices.Count > 0 && !Reader.CanBeStopped && Features.HasFlag(Features.VoiceReader);
         }
 
-        public void BtStartReading_Clic(Microsoft.Office.Core.IRibbonControl control)
+        public void BtStartReading_Click(Microsoft.Office.Core.IRibbonControl control)
         {
             Logger.Info("Click on Read the selected Text.");
             if (Reader.CanBeResumed)

@@ -21,15 +21,15 @@ namespace DorvaTra.Tests
             Assert.Equal(Pixel(Properties.Resources.TTS), Pixel(ribbon.BtStartReading_GetImage(start)));
             Assert.False(ribbon.BtStopReading_GetEnabled(stop));
 
-            ribbon.BtStartReading_Clic(start);
+            ribbon.BtStartReading_Click(start);
             Assert.Equal(Pixel(Properties.Resources.Pause), Pixel(ribbon.BtStartReading_GetImage(start)));
             Assert.True(ribbon.BtStopReading_GetEnabled(stop));
             Assert.False(ribbon.DmSelectVoice_GetEnabled(voices));
 
-            ribbon.BtStartReading_Clic(start);
+            ribbon.BtStartReading_Click(start);
             Assert.True(Reader.CanBeResumed);
             Assert.Equal(Pixel(Properties.Resources.Play), Pixel(ribbon.BtStartReading_GetImage(start)));
-            ribbon.BtStartReading_Clic(start);
+            ribbon.BtStartReading_Click(start);
             Assert.True(Reader.CanBePaused);
 
             var speech = Reader.Speech;
@@ -52,7 +52,7 @@ namespace DorvaTra.Tests
             ribbon.DmSelectVoice_Click(TestHost.Control("DmSelectVoice_item_1", "en-us"));
             Assert.Equal("en-us", ribbon.DmSelectVoice_GetLabel(menu));
             TestHost.App.Selection.End = 12;
-            ribbon.BtStartReading_Clic(TestHost.Control("BtStartReading"));
+            ribbon.BtStartReading_Click(TestHost.Control("BtStartReading"));
             Assert.True(TestHost.Until(() => !Reader.CanBeStopped && TestHost.Invalidated().Count(c => c == "BtStopReading") >= 2));
             Assert.True(new FileInfo(Reader.Speech.OutputFile).Length > 1000);
 
