@@ -55,7 +55,7 @@ namespace DorvaTra.Utility
             // Blocks until the user closes the dialog.
             msgb.ShowDialog();
         }
-        public static void ReleaseComObjec(Object obj)
+        public static void ReleaseComObject(Object obj)
         {
             // Null and non-COM objects are ignored.
             if ((obj != null) && Marshal.IsComObject(obj))
