@@ -58,7 +58,7 @@ namespace DorvaTra.Common
                     if (cancellationToken.IsCancellationRequested)
                         break;
 
-                    if (collection.TryPeek(out var item0))
+                    if (collection.TryPeek(out _))
                     {
                         collection.TryDequeue(out var item);
                         IsRunning = true;
