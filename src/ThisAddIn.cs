@@ -286,12 +286,12 @@ namespace DorvaTra
         void InitializeReport()
         {
             Logger.Info("InitializeReport");
-            FInitializationSpellCheck F = new FInitializationSpellCheck();
-            F.FormClosed += delegate (object o, System.Windows.Forms.FormClosedEventArgs i)
+            FInitializationSpellCheck initializationForm = new FInitializationSpellCheck();
+            initializationForm.FormClosed += delegate (object o, System.Windows.Forms.FormClosedEventArgs i)
             {
                 Ribbon.Invalidate();
             };
-            F.Show();
+            initializationForm.Show();
         }
 
         public void ButtCheckReport_Click(Microsoft.Office.Core.IRibbonControl control, bool pressed)

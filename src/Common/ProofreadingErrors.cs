@@ -13,13 +13,13 @@ namespace DorvaTra.Common
         /// </summary>
         public static Dictionary<string, string[]> GetErrorSuggestions(Word.ProofreadingErrors errors)
         {
-            Dictionary<string, string[]> d = new Dictionary<string, string[]>();
+            Dictionary<string, string[]> suggestionsByWord = new Dictionary<string, string[]>();
             foreach (Range item in errors)
             {
-                string o = item.Text.RemoveSuperfluousSymbolsFromWord();
-                d[o] = GetSpellingSuggestionArray(item);
+                string word = item.Text.RemoveSuperfluousSymbolsFromWord();
+                suggestionsByWord[word] = GetSpellingSuggestionArray(item);
             }
-            return d;
+            return suggestionsByWord;
         }
         public static string[] GetSpellingSuggestionArray(Range err)
         {
@@ -35,11 +35,11 @@ namespace DorvaTra.Common
             }
             return suggestions.ToArray();
         }
-        public static Word.ProofreadingErrors GetErrorsFromSentence(Word.Document activeDocument, Word.Selection Sel)
+        public static Word.ProofreadingErrors GetErrorsFromSentence(Word.Document activeDocument, Word.Selection selection)
         {
             // Only the first sentence of the selection is used.
-            int start = Sel.Sentences.First.Start;
-            int end = Sel.Sentences.First.End;
+            int start = selection.Sentences.First.Start;
+            int end = selection.Sentences.First.End;
 
             Word.Range sentenceRange = activeDocument.Range(start, end);
 
