@@ -4,7 +4,7 @@ using DorvaTra.UI.ViewModels;
 namespace DorvaTra.UI.Views
 {
     /// <summary>
-    /// Interaction logic for Dictview.xaml
+    /// Interaction logic for DictView.xaml
     /// </summary>
     public partial class DictView: UserControl
     {

@@ -7,7 +7,7 @@ using static DorvaTra.UI.ViewModels.OptionWindowViewModel;
 namespace DorvaTra.UI.Views
 {
     /// <summary>
-    /// Interaction logic for OptionDialogView.xaml
+    /// Interaction logic for OptionsWindow.xaml
     /// </summary>
     public partial class OptionsWindow : Window
     {
