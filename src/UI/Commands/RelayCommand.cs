@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-namespace DorvaTra.UI
+namespace DorvaTra.UI.Commands
 {
     public class RelayCommand : ICommand
     {

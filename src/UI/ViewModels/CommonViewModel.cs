@@ -1,4 +1,4 @@
-namespace DorvaTra.UI
+namespace DorvaTra.UI.ViewModels
 {
     /// <summary>
     /// Zoom and colours shared by the views. SliderValue is the zoom in percent.

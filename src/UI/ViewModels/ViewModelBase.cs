@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace DorvaTra.UI
+namespace DorvaTra.UI.ViewModels
 {
     public class ViewModelBase : INotifyPropertyChanged
     {
