@@ -31,7 +31,7 @@ namespace DorvaTra.UI.Views
         private void OptionsWindow_Loaded(object sender, RoutedEventArgs e)
         {
             IntPtr handle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
-            int style = (int)WindowHelper.GetWindowLong(handle, GWL_STYLE);
+            int style = WindowHelper.GetWindowLong(handle, GWL_STYLE);
             style &= ~(WS_MINIMIZEBOX | WS_MAXIMIZEBOX);
             WindowHelper.SetWindowLong(handle, GWL_STYLE, style);
             // DataContext must already be an OptionWindowViewModel here; the as-cast yields null
